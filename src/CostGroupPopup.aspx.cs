@@ -1,0 +1,57 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using Welririx.UI.Controls;
+using Welririx.UI.Web.Controls;
+using Welririx.UI.Web.Server.Rendering;
+using Welririx.UI.Web.Server.Controls;
+using Welririx.UI.Web.Server.DataView;
+using Welririx.UI.Web.DataBinding;
+using Welririx.UI.Web.ClientCommands;
+using Welririx.LifeCycleAnalysis;
+
+namespace Welririx.AssetManagement.LCA
+{
+	public class CostGroupPopup : Welririx.UI.Web.Controls.InfoViewerPage
+	{
+		protected Welririx.UI.Web.Controls.NavigationBar NavBar;
+		protected Welririx.UI.Web.Controls.Button btnSave;
+		protected Welririx.UI.Web.Controls.Button btnSpace;
+		protected Welririx.UI.Web.Controls.Button btnClose;
+		protected Welririx.UI.Web.Controls.GroupArea GARecalculateRisk;
+		protected Welririx.UI.Web.Controls.DropDownBox ddbMethod;
+		protected Welririx.UI.Web.Controls.DropDownBox ddbAssetType;
+		protected Welririx.UI.Web.Controls.Button butAddAssetType;
+		protected Welririx.UI.Web.Controls.Grid gCriteria;
+		protected Welririx.UI.Web.Controls.GridColumn gcRecalRiskCritKey;
+		protected Welririx.UI.Web.Controls.GridColumn gcKey;
+		protected Welririx.UI.Web.Controls.GridColumn gcName;
+		protected Welririx.UI.Web.Controls.GridColumn gcDesc;
+
+
+		protected void Page_Load(object sender, EventArgs e)
+		{
+
+		}
+
+		protected override void OnInit(EventArgs e)
+		{
+			//
+			// CODEGEN: This call is required by the ASP.NET Web Form Designer.
+			//
+			InitializeComponent();
+			base.OnInit(e);
+		}
+		
+		/// <summary>
+		/// Required method for Designer support - do not modify
+		/// the contents of this method with the code editor.
+		/// </summary>
+		private void InitializeComponent()
+		{
+			this.Load += new System.EventHandler(this.Page_Load);
+		}
+
+	}
+}
