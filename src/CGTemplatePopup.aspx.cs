@@ -2,14 +2,7 @@ using System;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using Welririx.UI.Controls;
 using Welririx.UI.Web.Controls;
-using Welririx.UI.Web.Server.Rendering;
-using Welririx.UI.Web.Server.Controls;
-using Welririx.UI.Web.Server.DataView;
-using Welririx.UI.Web.DataBinding;
-using Welririx.UI.Web.ClientCommands;
-using Welririx.LifeCycleAnalysis;
 
 namespace Welririx.AssetManagement.LCA
 {

@@ -1,11 +1,8 @@
 using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using Welririx.UI.Controls;
 using Welririx.Search;
 using Welririx.UI.Web.Controls;
-using Welririx.ObjectModel;
-using Welririx.LifeCycleAnalysis;
 using Welririx.Core.Data;
 using Welririx.Core;
 using System.Web;

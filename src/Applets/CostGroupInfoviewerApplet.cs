@@ -10,9 +10,6 @@ using Welririx.Core.Business;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Events;
 using Welririx.UI.Web.Controls;
-using Welririx.UI.Web.Controls.EditBox;
-using Welririx.UI.Web.Controls.Business;
-using Welririx.Security.Business;
 
 namespace Welririx.AssetManagement.LCA
 {

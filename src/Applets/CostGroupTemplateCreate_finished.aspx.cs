@@ -8,7 +8,6 @@ using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
-using Welririx.Security.Business;
 
 namespace Welririx.AssetManagement.LCA
 {

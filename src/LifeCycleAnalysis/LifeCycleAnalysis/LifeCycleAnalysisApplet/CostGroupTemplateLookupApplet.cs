@@ -5,7 +5,6 @@ using Welririx.Core.Business;
 using Welririx.Core.Data;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
-using Welririx.UI.Web.Controls.LookupApplet;
 using Welririx.UI.Web.Events;
 using Welririx.Search;
 using Welririx.AssetManagement.LCA;
