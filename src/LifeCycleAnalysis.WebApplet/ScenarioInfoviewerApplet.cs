@@ -176,7 +176,7 @@ namespace Welririx.AssetManagement.LCA
         {
             Result result = Result.Success;
             
-            result += this.OpenGenericSearchWindow(OnReturnFromAddCostGroup, true, false, "Welririx.AssetManagement.LCA.CostGroupTemplate", "CostGroupTemplate.CostGroupKey");
+            result += this.OpenGenericSearchWindow(OnReturnFromAddCostGroup, true, false, "Welririx.AssetManagement.LCA.CostGroupTemplate", "CostGroupTemplate.CostGroupTemplateKey");
             
             return result;
         }

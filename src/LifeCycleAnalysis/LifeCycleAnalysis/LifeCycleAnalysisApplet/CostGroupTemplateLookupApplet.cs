@@ -62,7 +62,7 @@ namespace Welririx.AssetManagement.LCA
 			if (!searchExpired)
 			{
 				includeExpiredOrOpColl.Add(new IDOperativeByCommonID
-					(appExtName, commonID, ComparisonOperator.Equal, ServerApplication.GetDateNow()));
+					(appExtName, commonID, ComparisonOperator.GreaterThanEquals, ServerApplication.GetDateNow()));
 				includeExpiredOrOpColl.Add(new IDOperativeByCommonID
 					(appExtName, commonID, ComparisonOperator.IsNull, (string) null));
 				includeExpiredOpColl.Add(new IDOpNestCollection(includeExpiredOrOpColl, 
