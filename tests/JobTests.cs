@@ -1,0 +1,123 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Welririx.AssetManagement.LCA.Tests
+{
+	/// <summary>Each job of the module, run in the served site from the menu as a user would.</summary>
+	public class JobTests : IClassFixture<Site>
+	{
+		private static readonly int Year = DateTime.Today.Year;
+		private readonly Site site;
+
+		public JobTests(Site site)
+		{
+			this.site = site;
+		}
+
+		private static string Unique(string name)
+		{
+			return name + " " + Guid.NewGuid().ToString("N").Substring(0, 6);
+		}
+
+		/// <summary>The fields of a grid's new row: "gcName=Base;gcStartYear=2026".</summary>
+		private static string[] New(string grid, string cells, params string[] more)
+		{
+			return cells.Split(';').Select(c => grid + "$new$" + c).Concat(more).ToArray();
+		}
+
+		/// <summary>Ticks the row of the grid that shows the text in a cell.</summary>
+		private static string Tick(Browser b, string grid, string text)
+		{
+			Match row = Regex.Matches(b.Html, "<tr><td><input type=\"checkbox\" name=\"" + Regex.Escape(grid) + "\\$sel\" value=\"(\\d+)\".*?</tr>").Cast<Match>()
+				.First(r => r.Value.Contains("<td>" + text + "</td>") || r.Value.Contains("value=\"" + text + "\""));
+			return "+" + grid + "$sel=" + row.Groups[1].Value;
+		}
+
+		/// <summary>Job 1's way: an analysis with one scenario (this year, 10 years, 5 %, 3 %), opened in job 2's page.</summary>
+		private Browser Analysis(string name, string scenario = "Base")
+		{
+			Browser b = new Browser(site.Root).Menu("Create life cycle analysis");
+			b.Press("gScenario$cmd", "Add", New("gScenario", "gcScenarioName=" + scenario + ";gcStartYear=" + Year + ";gcScenarioYears=10;gcNPVYear=" + Year
+				+ ";gcDiscountRate=5;gcDefaultCostIncrease=3", "ebAnalysisName=" + name));
+			return b.Press("btnSave", "Save").Press("btnSave", "Open the analysis");
+		}
+
+		/// <summary>Job 5's way: a template with its items.</summary>
+		private Browser Template(string name, string expires, params string[] items)
+		{
+			Browser b = new Browser(site.Root).Menu("Create cost group template");
+			foreach (string item in items)
+			{
+				b.Press("gCostItems$cmd", "Add", "ebName=" + name, "ebExpireDate=" + expires, "gCostItems$new$gcName=" + item);
+			}
+			return b.Press("btnSave", "Save", "ebName=" + name, "ebExpireDate=" + expires);
+		}
+
+		/// <summary>Job 4's way: from job 2's page, the scenario opened and a group added from the template.</summary>
+		private Browser CostGroup(Browser b, string template)
+		{
+			b.Press("gdScenarios$cmd", "Open", Tick(b, "gdScenarios", "Base")).Press("btnAddCostGroup", "Add cost group");
+			return b.Press("btnSelect", "Select", Tick(b, "gdSearch", template));
+		}
+
+		[Fact]
+		public void Job01_CreateAnAnalysis()
+		{
+			string name = Unique("Bridge");
+			Browser b = new Browser(site.Root).Menu("Create life cycle analysis");
+			b.Press("gScenario$cmd", "Add", New("gScenario", "gcScenarioName=Base;gcStartYear=" + Year + ";gcScenarioYears=5;gcNPVYear=" + Year
+				+ ";gcDiscountRate=5;gcDefaultCostIncrease=3", "ebAnalysisName=" + name));
+			Assert.Contains("Years: A scenario must span at least 10 years.", b.Text);
+			Assert.DoesNotContain("gScenario$r0$", b.Html);
+			b.Press("gScenario$cmd", "Add", "gScenario$new$gcScenarioYears=10").Press("btnSave", "Save");
+			Assert.Contains("The life cycle analysis was created.", b.Text);
+			b.Press("btnSave", "Open the analysis");
+			Assert.Contains("LifeCycleAnalysisInfoviewer.aspx", b.Url);
+			Assert.Contains("| Base | |", b.Text);
+			Assert.Contains("| 5 | 10 | " + Year + " | " + (Year + 9) + " | " + Year + " | 3 |", b.Text);
+
+			b = new Browser(site.Root).Menu("Create life cycle analysis").Press("btnSave", "Save", "ebAnalysisName=" + name);
+			Assert.Contains("Name " + name + "\nAn analysis with this name already exists.", b.Text);
+		}
+
+		[Fact]
+		public void Job02_EditAnAnalysisAndItsScenarios()
+		{
+			Browser b = Analysis(Unique("Depot"));
+			b.Press("gdScenarios$cmd", "Add", New("gdScenarios", "gcName=Late;gcStartYear=" + (Year + 1) + ";gcScenarioYears=12;gcNPVYear=" + (Year + 2)
+				+ ";gcDiscountRate=4;gcDefaultCostIncrease=2"));
+			Assert.Contains("NPV year: The NPV year must not be after the start year.", b.Text);
+			b.Press("gdScenarios$cmd", "Add", "gdScenarios$new$gcNPVYear=" + (Year + 1));
+			Assert.Contains("| Late | | ", b.Text);
+			Assert.Contains("| 4 | 12 | " + (Year + 1) + " | " + (Year + 12) + " | " + (Year + 1) + " | 2 |", b.Text);
+			b.Press("btnSave", "Save", "ebDescription=Two scenarios");
+			Assert.Contains("The record was saved.", b.Text);
+			b.Press("gdScenarios$cmd", "Delete", Tick(b, "gdScenarios", "Late"));
+			Assert.DoesNotContain("Late", b.Text);
+			Assert.Contains("Description Two scenarios", b.Text);
+		}
+
+		[Fact]
+		public void Job03_CopyAScenario()
+		{
+			string template = Unique("Roof");
+			Template(template, "", "Membrane");
+			Browser b = Analysis(Unique("School"));
+			CostGroup(b, template).Press("gScenario$cmd", "Open", Tick(b, "gScenario", template));
+			b.Press("gProjectedCosts$cmd", "Update", "gProjectedCosts$r0$gcCost" + (Year + 1) + "=1050");
+			b.Press("btnClose", "Close").Press("btnClose", "Close");
+			b.Press("btnCopy", "Copy", "-gdScenarios$sel");
+			Assert.Contains("Select a scenario first.", b.Text);
+			b.Press("btnCopy", "Copy", Tick(b, "gdScenarios", "Base"));
+			Assert.Contains("Name of the copy Base", b.Text);
+			b.Press("btnSave", "OK", "ebName=base");
+			Assert.Contains("The analysis already has a scenario named base.", b.Text);
+			b.Press("btnSave", "OK", "ebName=Copy");
+			Assert.Contains("LifeCycleAnalysisInfoviewer.aspx", b.Url);
+			Assert.Matches("\\| Base \\| \\|[^\\n]*\\| 1,000.00 \\|", b.Text);
+			Assert.Matches("\\| Copy \\| \\|[^\\n]*\\| 1,000.00 \\|", b.Text);
+		}
+	}
+}
