@@ -119,5 +119,87 @@ namespace Welririx.AssetManagement.LCA.Tests
 			Assert.Matches("\\| Base \\| \\|[^\\n]*\\| 1,000.00 \\|", b.Text);
 			Assert.Matches("\\| Copy \\| \\|[^\\n]*\\| 1,000.00 \\|", b.Text);
 		}
+
+		[Fact]
+		public void Job04_WorkOnAScenario()
+		{
+			string roof = Unique("Roof");
+			string walls = Unique("Walls");
+			Template(roof, "", "Membrane");
+			Template(walls, "", "Render");
+			Browser b = CostGroup(Analysis(Unique("Hall")), roof);
+			Assert.Contains("| 1 | " + roof + " | |", b.Text);
+			b.Press("btnAddCostGroup", "Add cost group").Press("btnSelect", "Select", Tick(b, "gdSearch", roof));
+			Assert.Contains("The scenario already has a cost group named " + roof + ".", b.Text);
+			b.Press("btnAddCostGroup", "Add cost group").Press("btnSelect", "Select", Tick(b, "gdSearch", walls));
+			b.Press("gScenario$cmd", "Rearrange", "gScenario$ord1=0").Press("btnRecalculate", "Recalculate");
+			Assert.Matches("\\| 1 \\| " + walls + " \\|[^\\n]*\\n[^\\n]*\\| 2 \\| " + roof + " \\|", b.Text);
+			b.Press("gScenario$cmd", "Delete", Tick(b, "gScenario", walls));
+			Assert.DoesNotContain(walls, b.Press("btnRecalculate", "Recalculate").Text);
+			b.Press("btnSave", "Save", "ebScenarioYears=5");
+			Assert.Contains("Years 5\nA scenario must span at least 10 years.", b.Text);
+			b.Press("btnSave", "Save", "ebScenarioYears=12");
+			Assert.Contains("The record was saved.", b.Text);
+			Assert.Contains("End year " + (Year + 11), b.Text);
+		}
+
+		[Fact]
+		public void Job05_CreateACostGroupTemplate()
+		{
+			string name = Unique("Plant");
+			Browser b = new Browser(site.Root).Menu("Create cost group template");
+			b.Press("gCostItems$cmd", "Add", "ebName=" + name, "gCostItems$new$gcName=Boiler").Press("gCostItems$cmd", "Add", "gCostItems$new$gcName=Pumps");
+			b.Press("gCostItems$cmd", "Add", "gCostItems$new$gcName=boiler");
+			Assert.Contains("Cost item: The template already has a cost item with this name.", b.Text);
+			b.Press("gCostItems$cmd", "Update", "gCostItems$new$gcName=", "gCostItems$r1$gcName=Pump");
+			b.Press("gCostItems$cmd", "Delete", Tick(b, "gCostItems", "Boiler"));
+			Assert.Contains("| 2 | 1 | Pump |", b.Text);
+			b.Press("btnSave", "Save").Press("btnSave", "Open the template");
+			Assert.Contains("CostGroupTemplateInfoviewer.aspx", b.Url);
+			Assert.Matches("\\| \\d+ \\| 1 \\| Pump \\|", b.Text);
+			Assert.DoesNotContain("Boiler", b.Text);
+			Assert.Contains("Name " + name + "\nA cost group template named " + name + " already exists.", Template(name, "").Text);
+		}
+
+		[Fact]
+		public void Job06_EditACostGroupTemplate()
+		{
+			Browser b = Template(Unique("Openings"), "", "Doors", "Windows").Press("btnSave", "Open the template");
+			b.Press("gCostItems$cmd", "Add", "gCostItems$new$gcName=Frames");
+			b.Press("gCostItems$cmd", "Add", "gCostItems$new$gcName=doors");
+			Assert.Contains("Cost item: The template already has a cost item with this name.", b.Text);
+			b.Press("gCostItems$cmd", "Update", "gCostItems$new$gcName=", "gCostItems$r1$gcName=Glazing");
+			b.Press("gCostItems$cmd", "Rearrange", "gCostItems$ord2=0");
+			b.Press("gCostItems$cmd", "Delete", Tick(b, "gCostItems", "Doors"));
+			b.Press("gCostItems$cmd", "Add", "gCostItems$new$gcName=Sills");
+			Assert.Matches("\\| 1 \\| Frames \\|[^\\n]*\\n[^\\n]*\\| 2 \\| Glazing \\|[^\\n]*\\n[^\\n]*\\| 3 \\| Sills \\|", b.Text);
+			Assert.DoesNotContain("Doors", b.Text);
+			Assert.Contains("The record was saved.", b.Press("btnSave", "Save", "ebDescription=Doors and windows").Text);
+		}
+
+		[Fact]
+		public void Job07_FindAndDeleteCostGroupTemplates()
+		{
+			string prefix = Unique("Lookup");
+			Template(prefix + " expired", "2020-01-01", "Render");
+			Template(prefix + " next year", (Year + 1) + "-06-30", "Glazing");
+			Template(prefix + " open", "", "Tiles");
+			Browser b = new Browser(site.Root).Menu("Find cost group templates").Press("btnSearch", "Search", "SearchEdit_ebName=" + prefix);
+			Assert.Contains(prefix + " next year", b.Text);
+			Assert.Contains(prefix + " open", b.Text);
+			Assert.DoesNotContain(prefix + " expired", b.Text);
+			b.Press("btnSearch", "Search", "+view$cbExpired=on");
+			Assert.Contains(prefix + " expired", b.Text);
+			b.Press("btnSearch", "Search", "SearchEdit_ebCostItem=glaz");
+			Assert.Contains(prefix + " next year", b.Text);
+			Assert.DoesNotContain(prefix + " open", b.Text);
+			b.Press("btnSearch", "Search", "SearchEdit_ebCostItem=").Press("btnDelete", "Delete", Tick(b, "gdSearch", prefix + " open"));
+			Assert.Contains("Delete the selected cost group templates?", b.Press("__msgbox", "No").Press("btnDelete", "Delete").Text);
+			b.Press("__msgbox", "Yes");
+			Assert.DoesNotContain(prefix + " open", b.Text);
+			Assert.Contains(prefix + " next year", b.Text);
+			b.Press("gdSearch$cmd", "Open", Tick(b, "gdSearch", prefix + " next year"));
+			Assert.Contains("Name " + prefix + " next year", b.Text);
+		}
 	}
 }
