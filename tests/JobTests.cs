@@ -62,6 +62,15 @@ namespace Welririx.AssetManagement.LCA.Tests
 			return b.Press("btnSelect", "Select", Tick(b, "gdSearch", template));
 		}
 
+		/// <summary>Job 8's page: a cost group from a template holding Membrane, opened from job 4's page.</summary>
+		private Browser CostGroupPage(out string group)
+		{
+			group = Unique("Roof");
+			Template(group, "", "Membrane");
+			Browser b = CostGroup(Analysis(Unique("Store")), group);
+			return b.Press("gScenario$cmd", "Open", Tick(b, "gScenario", group));
+		}
+
 		[Fact]
 		public void Job01_CreateAnAnalysis()
 		{
@@ -200,6 +209,48 @@ namespace Welririx.AssetManagement.LCA.Tests
 			Assert.Contains(prefix + " next year", b.Text);
 			b.Press("gdSearch$cmd", "Open", Tick(b, "gdSearch", prefix + " next year"));
 			Assert.Contains("Name " + prefix + " next year", b.Text);
+		}
+
+		[Fact]
+		public void Job08_EnterProjectedCosts()
+		{
+			string group;
+			Browser b = CostGroupPage(out group);
+			Assert.Contains("Name " + group, b.Text);
+			b.Press("gProjectedCosts$cmd", "Add", New("gProjectedCosts", "gcName=Skylight;gcCost" + Year + "=1000;gcCost" + (Year + 2) + "=2205"));
+			Assert.Contains("| Skylight | 3,000.00 | 3,205.00 | 1,000.00 | 0.00 | 2,205.00 | 0.00 |", b.Text);
+			b.Press("gProjectedCosts$cmd", "Add", "gProjectedCosts$new$gcName=membrane");
+			Assert.Contains("Cost item: The cost group already has a cost item named membrane.", b.Text);
+			b.Press("gProjectedCosts$cmd", "Update", "gProjectedCosts$new$gcName=", "gProjectedCosts$r0$gcCost" + (Year + 1) + "=1050");
+			Assert.Contains("| Membrane | 1,000.00 | 1,050.00 | 0.00 | 1,050.00 |", b.Text);
+			b.Press("gProjectedCosts$cmd", "Rearrange", "gProjectedCosts$ord1=0");
+			Assert.Contains("| 1 | Skylight |", b.Press("tabCosts$tab$Actual", "Actual costs").Text);
+			b.Press("tabCosts$tab$Projected", "Projected costs").Press("gProjectedCosts$cmd", "Delete", Tick(b, "gProjectedCosts", "Skylight"));
+			Assert.DoesNotContain("Skylight", b.Text);
+			Assert.DoesNotContain("Skylight", b.Press("tabCosts$tab$Actual", "Actual costs").Text);
+		}
+
+		[Fact]
+		public void Job09_EnterActualCosts()
+		{
+			string group;
+			Browser b = CostGroupPage(out group).Press("gProjectedCosts$cmd", "Update", "gProjectedCosts$r0$gcCost" + Year + "=1000");
+			b.Press("tabCosts$tab$Actual", "Actual costs").Press("gActualCosts$cmd", "Update", "gActualCosts$r0$gcCost" + Year + "=300");
+			Assert.Contains("| Membrane | 300.00 | 300.00 | 0.00 |", b.Text);
+			b.Press("btnClose", "Close").Press("btnRecalculate", "Recalculate");
+			Assert.Contains("| " + group + " | | 1,000.00 | 1,000.00 | 1,000.00 | 300.00 | 700.00 | 100.00 |", b.Text);
+		}
+
+		[Fact]
+		public void Job10_FillRecurringCosts()
+		{
+			string group;
+			Browser b = CostGroupPage(out group).Press("btnRecurringCosts", "Recurring costs");
+			Assert.Contains("Select a cost item first.", b.Text);
+			b.Press("__msgbox", "OK").Press("btnRecurringCosts", "Recurring costs", Tick(b, "gProjectedCosts", "Membrane"));
+			Assert.Contains("Start year " + Year + "\nNumber of years 10\nEvery how many years 1\nCost increase % a year 3", b.Text);
+			b.Press("btnSave", "OK", "ebAmount=100", "ebStartYear=" + (Year + 1), "ebPeriod=2", "ebCostIncrease=10");
+			Assert.Contains("| Membrane | 578.56 | 758.93 | 0.00 | 100.00 | 0.00 | 121.00 | 0.00 | 146.41 | 0.00 | 177.16 | 0.00 | 214.36 |", b.Text);
 		}
 	}
 }
