@@ -63,12 +63,19 @@ namespace Welririx.AssetManagement.LCA.Tests
 		}
 
 		/// <summary>Job 8's page: a cost group from a template holding Membrane, opened from job 4's page.</summary>
-		private Browser CostGroupPage(out string group)
+		private Browser CostGroupPage(out string group, string analysis = null)
 		{
 			group = Unique("Roof");
 			Template(group, "", "Membrane");
-			Browser b = CostGroup(Analysis(Unique("Store")), group);
+			Browser b = CostGroup(Analysis(analysis ?? Unique("Store")), group);
 			return b.Press("gScenario$cmd", "Open", Tick(b, "gScenario", group));
+		}
+
+		/// <summary>Job 4's page for a scenario whose group costs 1000 this year and 2205 in two years, 300 actually this year.</summary>
+		private Browser CostedScenario(out string group, string analysis = null)
+		{
+			Browser b = CostGroupPage(out group, analysis).Press("gProjectedCosts$cmd", "Update", "gProjectedCosts$r0$gcCost" + Year + "=1000", "gProjectedCosts$r0$gcCost" + (Year + 2) + "=2205");
+			return b.Press("tabCosts$tab$Actual", "Actual costs").Press("gActualCosts$cmd", "Update", "gActualCosts$r0$gcCost" + Year + "=300").Press("btnClose", "Close");
 		}
 
 		[Fact]
@@ -251,6 +258,70 @@ namespace Welririx.AssetManagement.LCA.Tests
 			Assert.Contains("Start year " + Year + "\nNumber of years 10\nEvery how many years 1\nCost increase % a year 3", b.Text);
 			b.Press("btnSave", "OK", "ebAmount=100", "ebStartYear=" + (Year + 1), "ebPeriod=2", "ebCostIncrease=10");
 			Assert.Contains("| Membrane | 578.56 | 758.93 | 0.00 | 100.00 | 0.00 | 121.00 | 0.00 | 146.41 | 0.00 | 177.16 | 0.00 | 214.36 |", b.Text);
+		}
+
+		[Fact]
+		public void Job11_FindAndDeleteAnalyses()
+		{
+			string prefix = Unique("Find");
+			string group;
+			CostGroupPage(out group, prefix + " a");
+			Analysis(prefix + " b", "Plan");
+			Browser b = new Browser(site.Root).Menu("Find life cycle analyses").Press("btnSearch", "Search", "SearchEdit_ebAnalysisName=" + prefix);
+			Assert.Contains(prefix + " a", b.Text);
+			Assert.Contains(prefix + " b", b.Text);
+			b.Press("btnScenario", "Choose scenario");
+			b.Press("btnSave", "Select", Tick(b, "sGrid", "Plan")).Press("btnSearch", "Search");
+			Assert.Contains("Scenario Plan", b.Text);
+			Assert.DoesNotContain(prefix + " a", b.Text);
+			b.Press("btnCostGroup", "Choose cost group", "SearchEdit_ebScenarioName=").Press("btnSearch", "Search");
+			b.Press("btnSave", "Select", Tick(b, "sGrid", group)).Press("btnSearch", "Search");
+			Assert.Contains("Cost group " + group, b.Text);
+			Assert.DoesNotContain(prefix + " b", b.Text);
+			b.Press("btnSearch", "Search", "SearchEdit_ebCostGroupName=").Press("btnDelete", "Delete", Tick(b, "gdSearch", prefix + " b")).Press("__msgbox", "Yes");
+			Assert.DoesNotContain(prefix + " b", b.Text);
+			b.Press("gdSearch$cmd", "Open", Tick(b, "gdSearch", prefix + " a"));
+			Assert.Contains("Name " + prefix + " a", b.Text);
+		}
+
+		[Fact]
+		public void Job12_SummaryReportsFromTheMenu()
+		{
+			string analysis = Unique("Report");
+			string group;
+			CostedScenario(out group, analysis);
+			Browser b = new Browser(site.Root).Menu("Analysis cost summary").Press("btnSearch", "Search", "ebAnalysisName=nothing " + analysis);
+			Assert.Contains("Analysis nothing " + analysis + "\nNo scenario matches the analysis and scenario names.", b.Text);
+			b.Press("btnScenario", "Choose scenario", "ebAnalysisName=" + analysis);
+			b.Press("btnSave", "Select", Tick(b, "sGrid", "Base")).Press("btnSearch", "Search", "ddbChartType=Bar");
+			Assert.Contains("AnalysisSummaryReport.aspx", b.Url);
+			Assert.Contains(group + " | 1,000.00 | 0.00 | 2,205.00 | 0.00 |", b.Text);
+			Assert.Contains("Total cost | 1,000.00 | 0.00 | 2,205.00 | 0.00 |", b.Text);
+			b.Press("btnSave", "Preferences").Press("btnSearch", "Search", "ddbChartType=Line");
+			Assert.Contains("| " + Year + " | " + (Year + 1) + " |", b.Text);
+			Assert.Contains("Total cost | 1,000.00 | 0.00 | 2,205.00 | 0.00 |", b.Text);
+
+			b = new Browser(site.Root).Menu("Cash flow summary").Press("btnSearch", "Search", "ebAnalysisName=" + analysis, "ddbChartType=Line");
+			Assert.Contains("Projected | 1,000.00 | 0.00 | 2,205.00 |", b.Text);
+			Assert.Contains("Actual | 300.00 | 0.00 | 0.00 |", b.Text);
+			b = new Browser(site.Root).Menu("Cost group summary");
+			Assert.DoesNotContain("ddbChartType", b.Html);
+			Assert.Contains(group + " | 3,205.00 | 100.00 |", b.Press("btnSearch", "Search", "ebAnalysisName=" + analysis).Text);
+		}
+
+		[Fact]
+		public void Job13_SummaryReportsFromAScenario()
+		{
+			string group;
+			Browser b = CostedScenario(out group).Press("btnCostGroupSummary", "Cost group summary");
+			Assert.Contains("CostGroupSummaryReport.aspx", b.Url);
+			Assert.Contains(group + " | 3,205.00 | 100.00 |", b.Text);
+			Assert.DoesNotContain("Preferences", b.Html);
+			b.Press("btnClose", "Close").Press("btnCashFlowSummary", "Cash flow summary").Press("btnSave", "Build", "ddbChartType=Bar");
+			Assert.Contains("Actual | 300.00 | 0.00 | 0.00 |", b.Text);
+			Assert.DoesNotContain("Preferences", b.Html);
+			b.Press("btnClose", "Close").Press("btnAnalysisCostSummary", "Analysis cost summary").Press("btnSave", "Build", "ddbChartType=Line");
+			Assert.Contains("Total cost | 1,000.00 | 0.00 | 2,205.00 |", b.Text);
 		}
 	}
 }
