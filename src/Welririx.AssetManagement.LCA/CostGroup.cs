@@ -37,27 +37,7 @@ namespace Welririx.AssetManagement.LCA
 		public int Order { get { return Get<int>("Order"); } set { Set("Order", value); } }
 		public ICostItemCollection CostItems { get { return Children<CostItemCollection>("CostItems", "CostGroup"); } }
 
-		public override Result Add()
-		{
-			Result result = ValidateName();
-			if (result.IsSuccess)
-			{
-				result += base.Add();
-			}
-			return result;
-		}
-
-		public override Result Update()
-		{
-			Result result = ValidateName();
-			if (result.IsSuccess)
-			{
-				result += base.Update();
-			}
-			return result;
-		}
-
-		protected Result ValidateName()
+		protected override Result BeforeSave()
 		{
 			Result result = Result.Success;
 			if (IsDuplicate("Scenario", "GroupName"))

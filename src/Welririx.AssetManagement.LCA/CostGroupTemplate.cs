@@ -51,27 +51,7 @@ namespace Welririx.AssetManagement.LCA
 		public DateTime? ExpireDate { get { return Get<DateTime?>("ExpireDate"); } set { Set("ExpireDate", value); } }
 		public ICostItemTemplateCollection CostItems { get { return Children<CostItemTemplateCollection>("CostItems", "CostGroupTemplate"); } }
 
-		public override Result Add()
-		{
-			Result result = ValidateName();
-			if (result.IsSuccess)
-			{
-				result += base.Add();
-			}
-			return result;
-		}
-
-		public override Result Update()
-		{
-			Result result = ValidateName();
-			if (result.IsSuccess)
-			{
-				result += base.Update();
-			}
-			return result;
-		}
-
-		protected Result ValidateName()
+		protected override Result BeforeSave()
 		{
 			Result result = Result.Success;
 			if (IsDuplicate("Name"))

@@ -28,27 +28,7 @@ namespace Welririx.AssetManagement.LCA
 		public DateTime? ExpireDate { get { return Get<DateTime?>("ExpireDate"); } set { Set("ExpireDate", value); } }
 		public IScenarioCollection Scenarios { get { return Children<ScenarioCollection>("Scenarios", "Analysis"); } }
 
-		public override Result Add()
-		{
-			Result result = ValidateName();
-			if (result.IsSuccess)
-			{
-				result += base.Add();
-			}
-			return result;
-		}
-
-		public override Result Update()
-		{
-			Result result = ValidateName();
-			if (result.IsSuccess)
-			{
-				result += base.Update();
-			}
-			return result;
-		}
-
-		protected Result ValidateName()
+		protected override Result BeforeSave()
 		{
 			Result result = Result.Success;
 			if (IsDuplicate("AnalysisName"))

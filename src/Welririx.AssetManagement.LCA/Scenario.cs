@@ -58,26 +58,14 @@ namespace Welririx.AssetManagement.LCA
 		public string UpdatedBy { get { return Get<string>("UpdatedBy"); } set { Set("UpdatedBy", value); } }
 		public CostGroupCollection CostGroups { get { return Children<CostGroupCollection>("CostGroups", "Scenario"); } }
 
-		public override Result Add()
+		/// <summary>Add and Update save a valid scenario, stamped with when and by whom.</summary>
+		protected override Result BeforeSave()
 		{
 			Result result = ValidateScenario();
 			if (result.IsSuccess)
 			{
 				LastUpdated = ServerApplication.GetDateNow();
 				UpdatedBy = Environment.UserName;
-				result += base.Add();
-			}
-			return result;
-		}
-
-		public override Result Update()
-		{
-			Result result = ValidateScenario();
-			if (result.IsSuccess)
-			{
-				LastUpdated = ServerApplication.GetDateNow();
-				UpdatedBy = Environment.UserName;
-				result += base.Update();
 			}
 			return result;
 		}

@@ -293,7 +293,7 @@ namespace Welririx.Core.Business
 			return dirty.Contains(field);
 		}
 
-		public virtual Result LoadByKey()
+		public Result LoadByKey()
 		{
 			Dictionary<string, object> record = Store.Get(TypeName, Key);
 			if (record == null)
@@ -309,9 +309,19 @@ namespace Welririx.Core.Business
 			return LoadByKey();
 		}
 
-		public virtual Result Add()
+		/// <summary>Checks the component before Add and Update save it; a failure stops the save.</summary>
+		protected virtual Result BeforeSave()
 		{
-			Result result = Result.Success;
+			return Result.Success;
+		}
+
+		public Result Add()
+		{
+			Result result = BeforeSave();
+			if (!result.IsSuccess)
+			{
+				return result;
+			}
 			object[] snapshot = ProcessCollectionsRecursively ? Store.Snapshot() : null;
 			int key = Store.NextKey(TypeName);
 			fields[keyField] = key;
@@ -334,12 +344,16 @@ namespace Welririx.Core.Business
 			return result;
 		}
 
-		public virtual Result Update()
+		public Result Update()
 		{
-			Result result = Result.Success;
 			if (Store.Get(TypeName, Key) == null)
 			{
 				return new Result(0, "There is no " + GetType().Name + " " + Key + " to update.");
+			}
+			Result result = BeforeSave();
+			if (!result.IsSuccess)
+			{
+				return result;
 			}
 			Store.Put(TypeName, Key, fields);
 			dirty.Clear();
@@ -354,7 +368,7 @@ namespace Welririx.Core.Business
 		}
 
 		/// <summary>Deletes the component and, first, everything its collections hold.</summary>
-		public virtual Result Delete()
+		public Result Delete()
 		{
 			Result result = Result.Success;
 			foreach (PropertyInfo property in GetType().GetProperties().Where(p => typeof(BusinessCollection).IsAssignableFrom(p.PropertyType)
