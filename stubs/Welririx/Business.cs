@@ -143,7 +143,10 @@ namespace Welririx.Core.Business
 
 		public static void Begin(string name)
 		{
-			transactions[name] = Snapshot();
+			lock (sync)
+			{
+				transactions[name] = Snapshot();
+			}
 		}
 
 		public static Result End(string name, bool rollBack)

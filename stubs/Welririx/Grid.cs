@@ -181,26 +181,24 @@ namespace Welririx.UI.Web.Controls
 			NewRow = Columns.ToDictionary(c => c.ColumnID, c => (form[ID + "$new$" + c.ColumnID] ?? "").Trim());
 			if (command == "Rearrange")
 			{
-				List<RowData> ordered = Rows.Select((row, i) => new { row, i }).OrderBy(r => Converter.ConvertToDecimal(form[ID + "$ord" + r.i])).ThenBy(r => r.i).Select(r => r.row).ToList();
-				GridColumn order = Columns.FirstOrDefault(c => c.InternalID == "Order");
-				IBusinessCollection items = Source == null ? null : Source();
-				for (int i = 0; i < ordered.Count; i++)
+				List<int> order = Enumerable.Range(0, Rows.Count).OrderBy(i => Converter.ConvertToDecimal(form[ID + "$ord" + i])).ThenBy(i => i).ToList();
+				GridColumn orderColumn = Columns.FirstOrDefault(c => c.InternalID == "Order");
+				List<BusinessComponent> items = Source == null ? null : ((BusinessCollection)Source()).Items;
+				List<BusinessComponent> reordered = items == null ? null : order.Select(i => items[i]).ToList();
+				Rows = order.Select(i => Rows[i]).ToList();
+				for (int i = 0; i < Rows.Count && orderColumn != null; i++)
 				{
-					if (order != null)
-					{
-						ordered[i].Values[order.ColumnID] = i + 1;
-					}
+					Rows[i].Values[orderColumn.ColumnID] = i + 1;
 					if (items != null)
 					{
-						BusinessComponent item = ((BusinessCollection)items).Items[Rows.IndexOf(ordered[i])];
-						item.GetType().GetProperty("Order").SetValue(item, i + 1);
+						reordered[i].GetType().GetProperty(orderColumn.Binding ?? orderColumn.InternalID).SetValue(reordered[i], i + 1);
 					}
 				}
 				if (items != null)
 				{
-					((BusinessCollection)items).Items.Sort((a, b) => Converter.CastToInt(a.GetType().GetProperty("Order").GetValue(a)).CompareTo(Converter.CastToInt(b.GetType().GetProperty("Order").GetValue(b))));
+					items.Clear();
+					items.AddRange(reordered);
 				}
-				Rows = ordered;
 				Selected.Clear();
 			}
 			SelectedRows = Selected.OrderBy(i => i).Where(i => i < Rows.Count).Select(i => new GridRow(this, Rows[i])).ToList();
