@@ -184,6 +184,7 @@ namespace Welririx.AssetManagement.LCA.Tests
 			item.Order = 1;
 			((ICostYearItem)item.YearlyCosts.NewChild()).Year = ThisYear;
 			Assert.True(item.AddProjectedCostItem().IsSuccess);
+			Assert.Equal(2, group.CostItems.Count);
 			Assert.Equal(ThisYear, Item(group, "Lift", CostItemType.ActualCost).YearlyCosts.Cast<ICostYearItem>().Single().Year);
 
 			ICostItem other = (ICostItem)group.CostItems.NewChild();

@@ -93,7 +93,9 @@ namespace Welririx.AssetManagement.LCA
 			return actualItems.Cast<ICostItem>().FirstOrDefault(i => string.Equals(i.Name, Name, StringComparison.OrdinalIgnoreCase));
 		}
 
-		/// <summary>Adds the item as projected, with its yearly costs, and its actual twin with a zero cost for the same years.</summary>
+		/// <summary>
+		/// Adds the item as projected, with its yearly costs, and its actual twin with a zero cost for the same years, beside it in its collection.
+		/// </summary>
 		public Result AddProjectedCostItem()
 		{
 			CostItemType = CostItemType.CapitalProject;
@@ -102,7 +104,7 @@ namespace Welririx.AssetManagement.LCA
 			{
 				ProcessCollectionsRecursively = true;
 				result += Add();
-				CostItem twin = new CostItem();
+				CostItem twin = NewSibling<CostItem>();
 				twin.Set("CostGroup", Get<int>("CostGroup"));
 				twin.Name = Name;
 				twin.Order = Order;

@@ -183,6 +183,9 @@ namespace Welririx.Core.Business
 		private string ownerField;
 		private bool stored;
 
+		/// <summary>The collection that holds this component, when one does.</summary>
+		internal BusinessCollection Collection { get; set; }
+
 		protected BusinessComponent(string keyField)
 		{
 			this.keyField = keyField;
@@ -276,6 +279,12 @@ namespace Welririx.Core.Business
 		internal void SetField(string field, object value)
 		{
 			Set(field, value);
+		}
+
+		/// <summary>A new component beside this one: in the same collection when it is in one.</summary>
+		protected T NewSibling<T>() where T : BusinessComponent, new()
+		{
+			return Collection != null ? (T)Collection.NewChild() : new T();
 		}
 
 		/// <summary>Another stored component of this class has the same values in all the given fields.</summary>
@@ -434,6 +443,7 @@ namespace Welririx.Core.Business
 		public object NewChild()
 		{
 			BusinessComponent child = (BusinessComponent)Activator.CreateInstance(ItemType);
+			child.Collection = this;
 			if (Parent != null)
 			{
 				child.SetField(ParentField, Parent.Key);
@@ -457,6 +467,7 @@ namespace Welririx.Core.Business
 				{
 					BusinessComponent item = (BusinessComponent)Activator.CreateInstance(ItemType);
 					item.Fill(record);
+					item.Collection = this;
 					return item;
 				});
 			PropertyInfo order = OrderField == null ? null : ItemType.GetProperty(OrderField);
