@@ -168,8 +168,9 @@ namespace Welririx.AssetManagement.LCA.Tests
 			b.Press("gCostItems$cmd", "Add", "gCostItems$new$gcName=boiler");
 			Assert.Contains("Cost item: The template already has a cost item with this name.", b.Text);
 			b.Press("gCostItems$cmd", "Update", "gCostItems$new$gcName=", "gCostItems$r1$gcName=Pump");
-			b.Press("gCostItems$cmd", "Delete", Tick(b, "gCostItems", "Boiler"));
-			Assert.Contains("| 2 | 1 | Pump |", b.Text);
+			b.Press("gCostItems$cmd", "Delete", Tick(b, "gCostItems", "Boiler")).Press("gCostItems$cmd", "Add", "gCostItems$new$gcName=Valves");
+			b.Press("gCostItems$cmd", "Update", "gCostItems$r1$gcName=Valve");
+			Assert.Contains("| 2 | 1 | Pump |\n| 3 | 2 | Valve |", b.Text);
 			b.Press("btnSave", "Save").Press("btnSave", "Open the template");
 			Assert.Contains("CostGroupTemplateInfoviewer.aspx", b.Url);
 			Assert.Matches("\\| \\d+ \\| 1 \\| Pump \\|", b.Text);

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.Core.Data;
@@ -81,7 +82,7 @@ namespace Welririx.AssetManagement.LCA
 				{
 					ICostItemTemplate costItemTemplate = 
 						(ICostItemTemplate) costGroupTemplate.CostItems.NewChild();
-					costItemTemplate.CostItemTemplateKey = costGroupTemplate.CostItems.Count;
+					costItemTemplate.CostItemTemplateKey = costGroupTemplate.CostItems.Cast<ICostItemTemplate>().Max(i => i.CostItemTemplateKey) + 1;
 					costItemTemplate.Order = costGroupTemplate.CostItems.Count;
 					costItemTemplate.ItemName = itemName;
 					result += data.AcceptEdits();
