@@ -362,9 +362,13 @@ namespace Welririx.UI.Web.Controls
 			ShowResult(applet, result);
 		}
 
-		/// <summary>A failure that the applet did not answer with a validation message is shown in an error box.</summary>
+		/// <summary>A failure shows no "saved" notice; one that the applet did not answer with a validation message is shown in an error box.</summary>
 		internal void ShowResult(VisualApplet target, Result result)
 		{
+			if (!result.IsSuccess && target != null)
+			{
+				target.Record.Commands.RemoveAll(c => c is CmdUpdateRecordSuccess);
+			}
 			if (!result.IsSuccess && target != null && target.Record.Messages.Count == 0)
 			{
 				target.Page.AddCommand(new CmdShowMessageBox(string.Join(" ", result.GetFailedResults().Select(r => r.Description)), CmdShowMessageBox.MessageBoxButton.OK));
