@@ -150,7 +150,6 @@ namespace Welririx.UI.Web
 		/// <summary>Closes an applet; its opener gets the values through the callback it named, and is shown next.</summary>
 		public Result Close(VisualApplet applet, object[] values)
 		{
-			Result result = Result.Success;
 			applet.CleanUpStateSettings();
 			HttpContext.Current.Session.Remove(SessionKey(applet.Record.Id));
 			live.Remove(applet.Record.Id);
@@ -160,7 +159,7 @@ namespace Welririx.UI.Web
 			{
 				Page.ShowResult(opener, (Result)Call(opener, applet.Record.Callback, values));
 			}
-			return result;
+			return Result.Success;
 		}
 
 		public void SaveAll()

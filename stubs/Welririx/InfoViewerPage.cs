@@ -186,7 +186,6 @@ namespace Welririx.UI.Web.Controls
 			}
 			if (host.Next != 0 && (host.Next != Record.Id || Record.NeedsInit || !host.Url(Record.Id).StartsWith(Request.Path + "?")))
 			{
-				Finish();
 				Go(host.Next);
 			}
 		}
