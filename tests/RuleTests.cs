@@ -141,6 +141,22 @@ namespace Welririx.AssetManagement.LCA.Tests
 		}
 
 		[Fact]
+		public void SavingChangedYearsKeepsEachCostItemsYearsInStep()
+		{
+			IScenario scenario = CostedScenario("In step");
+			scenario.StartYear = ThisYear + 1;
+			scenario.NPVYear = ThisYear + 1;
+			scenario.ScenarioYears = 12;
+			Assert.True(scenario.Update().IsSuccess);
+			foreach (CostItemType type in new[] { CostItemType.CapitalProject, CostItemType.ActualCost })
+			{
+				ICostYearItem[] years = Item(scenario.CostGroups[0], "Membrane", type).YearlyCosts.Cast<ICostYearItem>().ToArray();
+				Assert.Equal(Enumerable.Range(ThisYear + 1, 12), years.Select(y => y.Year));
+				Assert.Equal(type == CostItemType.ActualCost ? 0m : 2205m, years.Sum(y => y.Cost));
+			}
+		}
+
+		[Fact]
 		public void CloningCopiesGroupsItemsAndYearlyCosts()
 		{
 			IScenario scenario = CostedScenario("Clone");

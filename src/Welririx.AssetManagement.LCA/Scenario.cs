@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using Welririx.Core;
 using Welririx.Core.Business;
 
@@ -66,6 +68,37 @@ namespace Welririx.AssetManagement.LCA
 			{
 				LastUpdated = ServerApplication.GetDateNow();
 				UpdatedBy = Environment.UserName;
+				if (ScenarioKey > 0 && (IsDirty("StartYear") || IsDirty("ScenarioYears")))
+				{
+					result += KeepCostItemYearsInStep();
+				}
+			}
+			return result;
+		}
+
+		/// <summary>Gives each cost item of the scenario's groups a yearly cost for every scenario year (0 where it had none), and none outside them.</summary>
+		protected Result KeepCostItemYearsInStep()
+		{
+			Result result = Result.Success;
+			CostGroups.Load();
+			foreach (ICostGroup group in CostGroups)
+			{
+				foreach (ICostItem item in group.CostItems)
+				{
+					List<int> missingYears = Enumerable.Range(StartYear, ScenarioYears).ToList();
+					foreach (ICostYearItem yearItem in item.YearlyCosts.Cast<ICostYearItem>().ToList())
+					{
+						if (!missingYears.Remove(yearItem.Year))
+						{
+							result += item.YearlyCosts.RemoveByKey(yearItem.CostYearItemKey);
+						}
+					}
+					foreach (int year in missingYears)
+					{
+						((ICostYearItem)item.YearlyCosts.NewChild()).Year = year;
+					}
+					result += item.YearlyCosts.Update();
+				}
 			}
 			return result;
 		}
