@@ -148,7 +148,8 @@ namespace Welririx.AssetManagement.LCA
 			ICostGroup cg = CompList.GetById<ICostGroup>(BO_CostGroup);
 
 			res += cg.Update();
-			res += Page.AddCommand(new CmdUpdateRecordSuccess());
+			if (res.IsSuccess)
+				res += Page.AddCommand(new CmdUpdateRecordSuccess());
 
 			res += RefreshCostGrid(CostItemType.CapitalProject);
 			res += RefreshCostGrid(CostItemType.ActualCost);			
@@ -554,7 +555,8 @@ namespace Welririx.AssetManagement.LCA
 
 					string name = gr.Cells["gcName"].Value.ToString();
 
-                    res += ci.BeginTransaction("UpdateCost");
+					if (res.IsSuccess)
+						res += ci.BeginTransaction("UpdateCost");
 
 					if (res.IsSuccess)
 					{

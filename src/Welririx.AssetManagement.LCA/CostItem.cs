@@ -104,17 +104,20 @@ namespace Welririx.AssetManagement.LCA
 			{
 				ProcessCollectionsRecursively = true;
 				result += Add();
-				CostItem twin = NewSibling<CostItem>();
-				twin.Set("CostGroup", Get<int>("CostGroup"));
-				twin.Name = Name;
-				twin.Order = Order;
-				twin.CostItemType = CostItemType.ActualCost;
-				foreach (ICostYearItem yearItem in YearlyCosts)
+				if (result.IsSuccess)
 				{
-					((ICostYearItem)twin.YearlyCosts.NewChild()).Year = yearItem.Year;
+					CostItem twin = NewSibling<CostItem>();
+					twin.Set("CostGroup", Get<int>("CostGroup"));
+					twin.Name = Name;
+					twin.Order = Order;
+					twin.CostItemType = CostItemType.ActualCost;
+					foreach (ICostYearItem yearItem in YearlyCosts)
+					{
+						((ICostYearItem)twin.YearlyCosts.NewChild()).Year = yearItem.Year;
+					}
+					twin.ProcessCollectionsRecursively = true;
+					result += twin.Add();
 				}
-				twin.ProcessCollectionsRecursively = true;
-				result += twin.Add();
 			}
 			return result;
 		}

@@ -185,8 +185,9 @@ namespace Welririx.AssetManagement.LCA
                         {
                             r += lifeCycleAnalysis.Clear();
                             lifeCycleAnalysis.AnalysisKey = Converter.CastToInt(ContactRow.Cells["LifeCycleAnalysis.AnalysisKey"].Value);
-                            r = lifeCycleAnalysis.LoadByKey();
-                            if (r.IsSuccess && (!r.IsNoDataFound))
+                            Result loaded = lifeCycleAnalysis.LoadByKey();
+                            r += loaded;
+                            if (loaded.IsSuccess && (!loaded.IsNoDataFound))
                             {
                                 r += lifeCycleAnalysis.Delete();
                             }
@@ -197,7 +198,7 @@ namespace Welririx.AssetManagement.LCA
                         }
                         else
                         {
-                            r = lifeCycleAnalysis.RollBackTransaction("DelCstGrpTemplate");
+                            r += lifeCycleAnalysis.RollBackTransaction("DelCstGrpTemplate");
                         }
                     }
                     r += PerformSearch();

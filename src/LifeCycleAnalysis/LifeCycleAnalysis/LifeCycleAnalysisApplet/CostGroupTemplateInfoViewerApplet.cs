@@ -54,7 +54,7 @@ namespace Welririx.AssetManagement.LCA
 				{
 					result += SetValidationMessage("ebName", result.Description);
 				}
-				else
+				else if (result.IsSuccess)
 				{
 					result += Page.AddCommand(new CmdUpdateRecordSuccess());
 				}

@@ -126,8 +126,9 @@ namespace Welririx.AssetManagement.LCA
 							result += costGroupTemplate.Clear();
 							costGroupTemplate.CostGroupTemplateKey = Converter.CastToInt
 								(row.Cells["CostGroupTemplate.CostGroupTemplateKey"].Value);
-							result = costGroupTemplate.LoadByKey();
-							if (result.IsSuccess && !result.IsNoDataFound)
+							Result loaded = costGroupTemplate.LoadByKey();
+							result += loaded;
+							if (loaded.IsSuccess && !loaded.IsNoDataFound)
 							{
 								result += costGroupTemplate.Delete();
 							}
@@ -138,7 +139,7 @@ namespace Welririx.AssetManagement.LCA
 						}
 						else
 						{
-							result = costGroupTemplate.RollBackTransaction("DelCstGrpTemplate");
+							result += costGroupTemplate.RollBackTransaction("DelCstGrpTemplate");
 						}
 					}
 					result += PerformSearch();

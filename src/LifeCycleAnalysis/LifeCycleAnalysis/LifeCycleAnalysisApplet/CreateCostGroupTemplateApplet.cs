@@ -107,7 +107,8 @@ namespace Welririx.AssetManagement.LCA
 				int costItemTemplateKey = Converter.CastToInt
 					(data.UpdatedRows[0].Cells.GetByInternalColumnID("CostItemTemplateKey").Value);
 				string itemName = data.UpdatedRows[0].Cells.GetByInternalColumnID("ItemName").Value.ToString();
-				if (!costGroupTemplate.DuplicateItemExists(itemName))
+				if (!costGroupTemplate.DuplicateItemExists(itemName) || costGroupTemplate.CostItems.Cast<ICostItemTemplate>()
+					.Any(i => i.CostItemTemplateKey == costItemTemplateKey && String.Compare(i.ItemName, itemName, true) == 0))
 				{
 					ICostItemTemplate costItemTemplate = null;
 					result += costGroupTemplate.CostItems.FindByKey<ICostItemTemplate>

@@ -189,7 +189,7 @@ namespace Welririx.AssetManagement.LCA
 
 					result += SetViewTabTitle(title);
 
-					if (m_scenarioKey > 1)
+					if (m_scenarioKey > 0)
 					{
 						IScenario scenario = NewComponent<IScenario>();
 						scenario.ScenarioKey = m_scenarioKey;
