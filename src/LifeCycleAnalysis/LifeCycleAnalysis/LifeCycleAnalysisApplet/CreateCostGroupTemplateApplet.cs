@@ -108,7 +108,7 @@ namespace Welririx.AssetManagement.LCA
 					(data.UpdatedRows[0].Cells.GetByInternalColumnID("CostItemTemplateKey").Value);
 				string itemName = data.UpdatedRows[0].Cells.GetByInternalColumnID("ItemName").Value.ToString();
 				if (!costGroupTemplate.DuplicateItemExists(itemName) || costGroupTemplate.CostItems.Cast<ICostItemTemplate>()
-					.Any(i => i.CostItemTemplateKey == costItemTemplateKey && String.Compare(i.ItemName, itemName, true) == 0))
+					.Any(i => i.CostItemTemplateKey == costItemTemplateKey && string.Equals(i.ItemName, itemName, StringComparison.OrdinalIgnoreCase)))
 				{
 					ICostItemTemplate costItemTemplate = null;
 					result += costGroupTemplate.CostItems.FindByKey<ICostItemTemplate>
