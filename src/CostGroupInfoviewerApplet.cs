@@ -513,7 +513,7 @@ namespace Welririx.AssetManagement.LCA
 					res += RefreshCostGrid(CostItemType.ActualCost);
 					IsClean = true;
 				}
-				else if (res.HasCode(59714107120983998))
+				else if (res.HasCode(LCAMessageCode.DuplicateCostItemName))
 				{
 					res = SetValidationMessage("gProjectedCosts!gcName", res.Description);
 				}
@@ -577,7 +577,7 @@ namespace Welririx.AssetManagement.LCA
 						}
 						else
 						{
-							if (res.HasCode(59714107120983998))
+							if (res.HasCode(LCAMessageCode.DuplicateCostItemName))
 							{
 								res = SetValidationMessage("gProjectedCosts!gcName", res.Description);
 							}

@@ -138,7 +138,7 @@ namespace Welririx.AssetManagement.LCA
                         {
                             result += Page.AddCommand(new CmdUpdateRecordSuccess());
                         }
-                        else if (result.HasCode(597142034429963999L))
+                        else if (result.HasCode(LCAMessageCode.DuplicateAnalysisName))
                         {
                             string message = LoadLocalString("DuplicateName");
 

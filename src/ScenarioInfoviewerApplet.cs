@@ -206,7 +206,7 @@ namespace Welririx.AssetManagement.LCA
                         {
                             result += this.RefreshScenarioGridData();
                         }
-                        else if (result.HasCode(59714405180297999L))
+                        else if (result.HasCode(LCAMessageCode.DuplicateCostGroupName))
                         {
                             result = SetValidationMessage("gbGrid", result.Description);
                         }
