@@ -163,7 +163,6 @@ namespace Welririx.AssetManagement.LCA
 
 			res += FillTab(VContext.SourceID, (string)keys[0], PagePath + "/CostGroup_ActualCosts.ascx");
 		
-			ICostGroup cg = CompList.GetById<ICostGroup>(BO_CostGroup);			
 			Grid g = FindControl<Grid>("gActualCosts");
 
 			DataTable dt;
@@ -181,7 +180,6 @@ namespace Welririx.AssetManagement.LCA
 
 			res += FillTab(VContext.SourceID, (string)keys[0], PagePath + "/CostGroup_ProjectedCosts.ascx");
 		
-			ICostGroup cg = CompList.GetById<ICostGroup>(BO_CostGroup);
 			Grid g = FindControl<Grid>("gProjectedCosts");
 
 			DataTable dt;
@@ -530,8 +528,6 @@ namespace Welririx.AssetManagement.LCA
 
 			if (gs != null && gs.UpdatedRows.Count > 0)
 			{
-				ICostGroup cg = CompList.GetById<ICostGroup>(BO_CostGroup);
-
 				int costItemKey;
 
 				ICostItem ci = NewComponent<ICostItem>();
@@ -599,14 +595,10 @@ namespace Welririx.AssetManagement.LCA
 
 			if (gs != null && gs.UpdatedRows.Count > 0)
 			{
-				ICostGroup cg = CompList.GetById<ICostGroup>(BO_CostGroup);
-
 				int costItemKey;
 
 				ICostItem ci = NewComponent<ICostItem>();
 				
-				decimal totalActualCost = 0;
-
 				foreach (GridState.GridRow gr in gs.UpdatedRows)
 				{
 					costItemKey = Converter.CastToInt(gr.Cells.GetByInternalColumnID("Key").Value);
@@ -622,8 +614,6 @@ namespace Welririx.AssetManagement.LCA
 						
 						if (!string.IsNullOrEmpty(cost))
 							cyi.Cost = Converter.ConvertToDecimal(cost);
-
-						totalActualCost += cyi.Cost;
 					}
 
 					res += ci.YearlyCosts.Update();
@@ -643,8 +633,6 @@ namespace Welririx.AssetManagement.LCA
 			
 			if (gs != null && gs.DeletedKeys.Count > 0)
 			{
-				ICostGroup cg = CompList.GetById<ICostGroup>(BO_CostGroup);
-
 				ICostItem ci = NewComponent<ICostItem>();
 				int ciKey = Converter.CastToInt(gs.DeletedKeys[0]);
 				ci.CostItemKey= ciKey;

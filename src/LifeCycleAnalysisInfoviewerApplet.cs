@@ -153,7 +153,6 @@ namespace Welririx.AssetManagement.LCA
         public Result OnCloneScenario()
         {
             Result result = Result.Success;
-            IScenario pScenario = NewComponent<IScenario>();
 
             GridState gdScenarios = GetControlValueContaining<GridState>("gdScenarios");
             if (gdScenarios != null)
@@ -179,7 +178,7 @@ namespace Welririx.AssetManagement.LCA
         {
             Result result = Result.Success;
             IScenario pScenario = NewComponent<IScenario>();
-            pScenario.ScenarioKey = Converter.CastToInt(m_scenarioKey);
+            pScenario.ScenarioKey = m_scenarioKey;
             result += pScenario.LoadByKey();
             if (result.IsSuccess && result.IsNoDataFound == false)
             {

@@ -361,7 +361,7 @@ namespace Welririx.AssetManagement.LCA
 							// store total
 							if (dictYearlyCost.ContainsKey(year))
 							{
-								dictYearlyCost[year] = Converter.CastToDouble(dictYearlyCost[year]) + cost;
+								dictYearlyCost[year] = dictYearlyCost[year] + cost;
 							}
 							else
 							{
@@ -410,8 +410,6 @@ namespace Welririx.AssetManagement.LCA
 			// create a bar item and values for the total
 			BarChart.BarChartItem bcBar;
 			BarChart.BarChartItem totalBar = new BarChart.BarChartItem();
-
-			string total = LoadLocalString("TotalCost");
 
 			DataSet ds = null;
 			Dictionary<int, double> dictYearlyCost = new Dictionary<int, double>();
