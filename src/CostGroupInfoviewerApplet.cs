@@ -480,10 +480,10 @@ namespace Welririx.AssetManagement.LCA
 			{
 				ICostGroup cg = CompList.GetById<ICostGroup>(BO_CostGroup);	
 
-				int costCategoryKey = cg.CostItems.Count/2+1;
+				int order = cg.CostItems.Count/2+1;
 
 				ICostItem ci = (ICostItem)cg.CostItems.NewChild();
-				ci.Order = costCategoryKey;
+				ci.Order = order;
 				ci.CollectionMaxRecords = 0;
 				ci.Name = gs.AddedRows[0].Cells["gcName"].Value.ToString();
 

@@ -132,23 +132,23 @@ namespace Welririx.AssetManagement.LCA
 		public Result OnGridDeleteCostItem()
 		{
 			Result result = Result.Success;
-			ICostGroupTemplate costGroup = CompList.GetById<ICostGroupTemplate>(BO_CostGroupTemplate);
+			ICostGroupTemplate costGroupTemplate = CompList.GetById<ICostGroupTemplate>(BO_CostGroupTemplate);
 			GridState data = GetControlValueContaining<GridState>("gCostItems");
 			if (data != null && data.DeletedKeys.Count == 1)
 			{
 				int costItemTemplateKey = Converter.CastToInt(data.DeletedKeys[0].ToString());
 				ICostItemTemplate costItemTemplate = null;
-				result += costGroup.CostItems.FindByKey<ICostItemTemplate>
+				result += costGroupTemplate.CostItems.FindByKey<ICostItemTemplate>
 					(costItemTemplateKey, ref costItemTemplate);
 				int order = 0;
 				if (costItemTemplate != null)
 				{
 					order = costItemTemplate.Order;
-					costGroup.CostItems.RemoveByKey(costItemTemplateKey);
+					costGroupTemplate.CostItems.RemoveByKey(costItemTemplateKey);
 				}
 				if (order > 0)
 				{
-					foreach (ICostItemTemplate item in costGroup.CostItems)
+					foreach (ICostItemTemplate item in costGroupTemplate.CostItems)
 					{
 						if (item.Order > order)
 						{

@@ -11,7 +11,7 @@ namespace Welririx.AssetManagement.LCA
         private const string BO_Analysis = "Analysis";
 
         private const long ErrAnalysisAlreadyExists = 597142034429963999L;
-        private const long ErrNotGreaterThanZero = 59714424663611998L;
+        private const long ErrStartYear = 59714424663611998L;
         private const long ErrScenarioYears = 59714424663611999L;
         private const long ErrScenarioName = 59714424663611997L;
         private const long ErrDiscountRate = 59714424663611996L;
@@ -171,7 +171,7 @@ namespace Welririx.AssetManagement.LCA
             {
                 foreach (Result result in failedResults)
                 {
-                    if (result.Code == ErrNotGreaterThanZero)
+                    if (result.Code == ErrStartYear)
                     {
                         r = SetValidationMessage("gScenario!gcStartYear", result.Description);
                     }

@@ -181,10 +181,10 @@ namespace Welririx.AssetManagement.LCA
                     r += lifeCycleAnalysis.BeginTransaction("DelCstGrpTemplate");
                     if (r.IsSuccess)
                     {
-                        foreach (GridState.GridRow ContactRow in gridState.SelectedRows)
+                        foreach (GridState.GridRow analysisRow in gridState.SelectedRows)
                         {
                             r += lifeCycleAnalysis.Clear();
-                            lifeCycleAnalysis.AnalysisKey = Converter.CastToInt(ContactRow.Cells["LifeCycleAnalysis.AnalysisKey"].Value);
+                            lifeCycleAnalysis.AnalysisKey = Converter.CastToInt(analysisRow.Cells["LifeCycleAnalysis.AnalysisKey"].Value);
                             Result loaded = lifeCycleAnalysis.LoadByKey();
                             r += loaded;
                             if (loaded.IsSuccess && (!loaded.IsNoDataFound))

@@ -52,13 +52,13 @@ namespace Welririx.AssetManagement.LCA
 
         protected override Result InitialLoad()
         {
-            EditBox ebCostIncrease = FindControl<EditBox>("ebCostIncrease");
+            EditBox editBox = FindControl<EditBox>("ebCostIncrease");
             ICostItem pCostItem = CompList.GetById<ICostItem>(BO_CostItem);
-            if (ebCostIncrease != null) ebCostIncrease.Value = pCostItem.CostGroup.Scenario.DefaultCostIncrease;
-            ebCostIncrease = FindControl<EditBox>("ebStartYear");
-            if (ebCostIncrease != null) ebCostIncrease.Value = pCostItem.CostGroup.Scenario.StartYear;
-            ebCostIncrease = FindControl<EditBox>("ebNumYears");
-            if (ebCostIncrease != null) ebCostIncrease.Value = pCostItem.CostGroup.Scenario.ScenarioYears;
+            if (editBox != null) editBox.Value = pCostItem.CostGroup.Scenario.DefaultCostIncrease;
+            editBox = FindControl<EditBox>("ebStartYear");
+            if (editBox != null) editBox.Value = pCostItem.CostGroup.Scenario.StartYear;
+            editBox = FindControl<EditBox>("ebNumYears");
+            if (editBox != null) editBox.Value = pCostItem.CostGroup.Scenario.ScenarioYears;
             return base.InitialLoad();
         }
 

@@ -195,13 +195,13 @@ namespace Welririx.AssetManagement.LCA
 
                     IScenario pScenario = CompList.GetById<IScenario>(BO_Scenario);
 
-                    ICostGroupTemplate pCostGroup = NewComponent<ICostGroupTemplate>();
-                    pCostGroup.CostGroupTemplateKey = costGroupTemplateKey;
+                    ICostGroupTemplate pCostGroupTemplate = NewComponent<ICostGroupTemplate>();
+                    pCostGroupTemplate.CostGroupTemplateKey = costGroupTemplateKey;
 
-                    result += pCostGroup.LoadByKey();
+                    result += pCostGroupTemplate.LoadByKey();
                     if (result.IsSuccess && result.IsNoDataFound == false)
                     {
-                        result += pScenario.AddNewCostGroup(pCostGroup);
+                        result += pScenario.AddNewCostGroup(pCostGroupTemplate);
                         if (result.IsSuccess)
                         {
                             result += this.RefreshScenarioGridData();
