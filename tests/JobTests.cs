@@ -35,7 +35,7 @@ namespace Welririx.AssetManagement.LCA.Tests
 			return "+" + grid + "$sel=" + row.Groups[1].Value;
 		}
 
-		/// <summary>Job 1's way: an analysis with one scenario (this year, 10 years, 5 %, 3 %), opened in job 2's page.</summary>
+		/// <summary>An analysis created from the menu with one scenario (this year, 10 years, 5 %, 3 %), then opened in its infoviewer.</summary>
 		private Browser Analysis(string name, string scenario = "Base")
 		{
 			Browser b = new Browser(site.Root).Menu("Create life cycle analysis");
@@ -44,7 +44,7 @@ namespace Welririx.AssetManagement.LCA.Tests
 			return b.Press("btnSave", "Save").Press("btnSave", "Open the analysis");
 		}
 
-		/// <summary>Job 5's way: a template with its items.</summary>
+		/// <summary>A template created from the menu with its items.</summary>
 		private Browser Template(string name, string expires, params string[] items)
 		{
 			Browser b = new Browser(site.Root).Menu("Create cost group template");
@@ -55,14 +55,14 @@ namespace Welririx.AssetManagement.LCA.Tests
 			return b.Press("btnSave", "Save", "ebName=" + name, "ebExpireDate=" + expires);
 		}
 
-		/// <summary>Job 4's way: from job 2's page, the scenario opened and a group added from the template.</summary>
+		/// <summary>From the analysis infoviewer: the scenario opened and a group added from the template.</summary>
 		private Browser CostGroup(Browser b, string template)
 		{
 			b.Press("gdScenarios$cmd", "Open", Tick(b, "gdScenarios", "Base")).Press("btnAddCostGroup", "Add cost group");
 			return b.Press("btnSelect", "Select", Tick(b, "gdSearch", template));
 		}
 
-		/// <summary>Job 8's page: a cost group from a template holding Membrane, opened from job 4's page.</summary>
+		/// <summary>The cost group infoviewer: a group from a template holding Membrane, opened from the scenario infoviewer.</summary>
 		private Browser CostGroupPage(out string group, string analysis = null)
 		{
 			group = Unique("Roof");
@@ -71,7 +71,7 @@ namespace Welririx.AssetManagement.LCA.Tests
 			return b.Press("gScenario$cmd", "Open", Tick(b, "gScenario", group));
 		}
 
-		/// <summary>Job 4's page for a scenario whose group costs 1000 this year and 2205 in two years, 300 actually this year.</summary>
+		/// <summary>The scenario infoviewer of a scenario whose group costs 1000 this year and 2205 in two years, 300 actually this year.</summary>
 		private Browser CostedScenario(out string group, string analysis = null)
 		{
 			Browser b = CostGroupPage(out group, analysis).Press("gProjectedCosts$cmd", "Update", "gProjectedCosts$r0$gcCost" + Year + "=1000", "gProjectedCosts$r0$gcCost" + (Year + 2) + "=2205");
@@ -79,7 +79,7 @@ namespace Welririx.AssetManagement.LCA.Tests
 		}
 
 		[Fact]
-		public void Job01_CreateAnAnalysis()
+		public void CreateAnAnalysis()
 		{
 			string name = Unique("Bridge");
 			Browser b = new Browser(site.Root).Menu("Create life cycle analysis");
@@ -99,7 +99,7 @@ namespace Welririx.AssetManagement.LCA.Tests
 		}
 
 		[Fact]
-		public void Job02_EditAnAnalysisAndItsScenarios()
+		public void EditAnAnalysisAndItsScenarios()
 		{
 			Browser b = Analysis(Unique("Depot"));
 			b.Press("gdScenarios$cmd", "Add", New("gdScenarios", "gcName=Late;gcStartYear=" + (Year + 1) + ";gcScenarioYears=12;gcNPVYear=" + (Year + 2)
@@ -116,7 +116,7 @@ namespace Welririx.AssetManagement.LCA.Tests
 		}
 
 		[Fact]
-		public void Job03_CopyAScenario()
+		public void CopyAScenario()
 		{
 			string template = Unique("Roof");
 			Template(template, "", "Membrane");
@@ -137,7 +137,7 @@ namespace Welririx.AssetManagement.LCA.Tests
 		}
 
 		[Fact]
-		public void Job04_WorkOnAScenario()
+		public void WorkOnAScenario()
 		{
 			string roof = Unique("Roof");
 			string walls = Unique("Walls");
@@ -160,7 +160,7 @@ namespace Welririx.AssetManagement.LCA.Tests
 		}
 
 		[Fact]
-		public void Job05_CreateACostGroupTemplate()
+		public void CreateACostGroupTemplate()
 		{
 			string name = Unique("Plant");
 			Browser b = new Browser(site.Root).Menu("Create cost group template");
@@ -179,7 +179,7 @@ namespace Welririx.AssetManagement.LCA.Tests
 		}
 
 		[Fact]
-		public void Job06_EditACostGroupTemplate()
+		public void EditACostGroupTemplate()
 		{
 			Browser b = Template(Unique("Openings"), "", "Doors", "Windows").Press("btnSave", "Open the template");
 			b.Press("gCostItems$cmd", "Add", "gCostItems$new$gcName=Frames");
@@ -195,7 +195,7 @@ namespace Welririx.AssetManagement.LCA.Tests
 		}
 
 		[Fact]
-		public void Job07_FindAndDeleteCostGroupTemplates()
+		public void FindAndDeleteCostGroupTemplates()
 		{
 			string prefix = Unique("Lookup");
 			Template(prefix + " expired", "2020-01-01", "Render");
@@ -220,7 +220,7 @@ namespace Welririx.AssetManagement.LCA.Tests
 		}
 
 		[Fact]
-		public void Job08_EnterProjectedCosts()
+		public void EnterProjectedCosts()
 		{
 			string group;
 			Browser b = CostGroupPage(out group);
@@ -239,7 +239,7 @@ namespace Welririx.AssetManagement.LCA.Tests
 		}
 
 		[Fact]
-		public void Job09_EnterActualCosts()
+		public void EnterActualCosts()
 		{
 			string group;
 			Browser b = CostGroupPage(out group).Press("gProjectedCosts$cmd", "Update", "gProjectedCosts$r0$gcCost" + Year + "=1000");
@@ -250,7 +250,7 @@ namespace Welririx.AssetManagement.LCA.Tests
 		}
 
 		[Fact]
-		public void Job10_FillRecurringCosts()
+		public void FillRecurringCosts()
 		{
 			string group;
 			Browser b = CostGroupPage(out group).Press("btnRecurringCosts", "Recurring costs");
@@ -262,7 +262,7 @@ namespace Welririx.AssetManagement.LCA.Tests
 		}
 
 		[Fact]
-		public void Job11_FindAndDeleteAnalyses()
+		public void FindAndDeleteAnalyses()
 		{
 			string prefix = Unique("Find");
 			string group;
@@ -286,7 +286,7 @@ namespace Welririx.AssetManagement.LCA.Tests
 		}
 
 		[Fact]
-		public void Job12_SummaryReportsFromTheMenu()
+		public void SummaryReportsFromTheMenu()
 		{
 			string analysis = Unique("Report");
 			string group;
@@ -311,7 +311,7 @@ namespace Welririx.AssetManagement.LCA.Tests
 		}
 
 		[Fact]
-		public void Job13_SummaryReportsFromAScenario()
+		public void SummaryReportsFromAScenario()
 		{
 			string group;
 			Browser b = CostedScenario(out group).Press("btnCostGroupSummary", "Cost group summary");
