@@ -107,8 +107,7 @@ namespace Welririx.AssetManagement.LCA
 				int costItemTemplateKey = Converter.CastToInt
 					(data.UpdatedRows[0].Cells.GetByInternalColumnID("CostItemTemplateKey").Value);
 				string itemName = data.UpdatedRows[0].Cells.GetByInternalColumnID("ItemName").Value.ToString();
-				if (!costGroupTemplate.DuplicateItemExists(itemName) || costGroupTemplate.CostItems.Cast<ICostItemTemplate>()
-					.Any(i => i.CostItemTemplateKey == costItemTemplateKey && string.Equals(i.ItemName, itemName, StringComparison.OrdinalIgnoreCase)))
+				if (!costGroupTemplate.DuplicateItemExists(itemName, costItemTemplateKey))
 				{
 					ICostItemTemplate costItemTemplate = null;
 					result += costGroupTemplate.CostItems.FindByKey<ICostItemTemplate>

@@ -13,7 +13,7 @@ namespace Welririx.AssetManagement.LCA
 		string Description { get; set; }
 		DateTime? ExpireDate { get; set; }
 		ICostItemTemplateCollection CostItems { get; }
-		bool DuplicateItemExists(string itemName);
+		bool DuplicateItemExists(string itemName, int ownKey = 0);
 		Result RemoveCostItemTemplate(int costItemTemplateKey);
 	}
 
@@ -61,9 +61,10 @@ namespace Welririx.AssetManagement.LCA
 			return result;
 		}
 
-		public bool DuplicateItemExists(string itemName)
+		/// <summary>Whether an item other than the one keyed ownKey bears the name, ignoring case.</summary>
+		public bool DuplicateItemExists(string itemName, int ownKey = 0)
 		{
-			return CostItems.Cast<ICostItemTemplate>().Any(i => string.Equals(i.ItemName, itemName, StringComparison.OrdinalIgnoreCase));
+			return CostItems.Cast<ICostItemTemplate>().Any(i => i.CostItemTemplateKey != ownKey && string.Equals(i.ItemName, itemName, StringComparison.OrdinalIgnoreCase));
 		}
 
 		/// <summary>Deletes the item template; the items after it move up one.</summary>
